@@ -103,7 +103,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* _getFiberPtrId();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void _amsg_exit(int code);
@@ -112,42 +112,42 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void __security_init_cookie();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void Sleep(uint milliseconds);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ReportFailure(string message, Exception innerException);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ReportMessage(string message);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ResetRuntime();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ReportNestedException(Exception outerException, Exception innerException);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void RegisterUnloadHandler(EventHandler handler);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void _cexit();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void terminate();
@@ -155,90 +155,92 @@ internal partial class Module1
 	/// <summary>
 	/// With ThisCall the first argument is the native object the member acts on.
 	/// </summary>
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern locale.facet* LocaleFacetRelease(locale.facet* facet);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeString* StringAssign(NativeString* target, NativeString* source);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void StringDestroy(NativeString* text);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern sbyte* StringGetCStr(NativeString* text);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* Allocate(uint size);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void delete(void* pointer);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void FreeMemory(void* pointer);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void EnterFacetLock(int lockId);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void LeaveFacetLock(int lockId);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern exception* ExceptionAssign(exception* target, exception* source);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ExceptionDestroy(exception* error);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void abort();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* _encode_pointer(void* pointer);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* _decode_pointer(void* pointer);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* _encoded_null();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* pointers);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int DocumentAddRef(MQCDocument* document);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern MQCObject* DocumentGetObject(MQCDocument* document, int index);
@@ -251,6 +253,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void DocumentSetCurrent(MQCDocument* document, int index);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int DocumentAddObject(MQCDocument* document, MQCObject* obj);
@@ -259,6 +262,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void DocumentRemoveObject(MQCDocument* document, int index);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int DocumentInsertObject(MQCDocument* document, MQCObject* obj);
@@ -279,6 +283,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void DocumentSetSceneIndex(MQCDocument* document, int index);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int DocumentAddMaterial(MQCDocument* document, MQCMaterial* material);
@@ -299,6 +304,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int DocumentGetValue(MQCDocument* document, int index, int value);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int DocumentSetValue(MQCDocument* document, int index, int value);
@@ -343,6 +349,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectDestroy(MQCObject* obj);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectSetName(MQCObject* obj, sbyte* buffer, int size);
@@ -359,6 +366,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectSetVertex(MQCObject* obj, int index, MQPoint point);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int ObjectAddVertex(MQCObject* obj, MQPoint point);
@@ -367,18 +375,22 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int ObjectRemoveVertex(MQCObject* obj, int index);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int ObjectGetFaceCount(MQCObject* obj);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int ObjectGetFace(MQCObject* obj, int index);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectGetFaceVertices(MQCObject* obj, int index, int* vertices);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectSetCoordinate(MQCObject* obj, int index, MQCoordinate* coordinates);
@@ -399,6 +411,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectSetTag(MQCObject* obj, sbyte* tag);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int ObjectGetEdge(MQCObject* obj, int index, int* edge);
@@ -407,6 +420,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int ObjectSetVisible(MQCObject* obj, int index, [MarshalAs(UnmanagedType.U1)] bool visible);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectSetMaterialIndex(MQCObject* obj, int index, int material);
@@ -415,6 +429,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectGetCoordinate(MQCObject* obj, int index, MQCoordinate* coordinates);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectSetFaceFlags(MQCObject* obj, int index, int count, uint flags);
@@ -439,6 +454,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern MQColor* ObjectGetColor(MQCObject* obj, MQColor* result);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectSetColor(MQCObject* obj, MQColor color);
@@ -447,6 +463,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int ObjectGetMaterialCount(MQCObject* obj);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ObjectSetSmoothing(MQCObject* obj, int value);
@@ -491,6 +508,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern float MaterialGetPower(MQCMaterial* material);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void MaterialSetTexture(MQCMaterial* material, sbyte* buffer, int size);
@@ -507,18 +525,22 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void MaterialSetPath(MQCMaterial* material, sbyte* path);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void MaterialSetColor(MQCMaterial* material, MQColor color);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void MaterialSetAlpha(MQCMaterial* material, float value);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void MaterialSetDiffuse(MQCMaterial* material, float value);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void MaterialSetAmbient(MQCMaterial* material, float value);
@@ -527,10 +549,12 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void MaterialSetSpecular(MQCMaterial* material, float value);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void MaterialSetEmission(MQCMaterial* material, float value);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void MaterialSetPower(MQCMaterial* material, float value);
@@ -563,96 +587,97 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int ObjectPluginGetVersion(MQObjectPlugin* plugin);
 
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern MQCommandPlugin.HIT_TEST_PARAM* HitTestPluginParam(MQCommandPlugin.HIT_TEST_PARAM* param);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeString* StringInit(NativeString* text);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeString* StringAssignCStr(NativeString* text, sbyte* value);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeCopy* VectorAssign(NativeCopy* target, NativeCopy* source);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int __CxxQueryExceptionSize();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int __CxxDetectRethrow(void* exceptionObject);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void __CxxUnregisterExceptionObject(void* storage, int rethrow);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int _purecall();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int __CxxExceptionFilter(void* exceptionObject, void* type, int flags, void* copy);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int __CxxRegisterExceptionObject(void* exceptionObject, void* storage);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* __RTDynamicCast(void* source, int offset, void* sourceType, void* targetType, int isReference);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern sbyte* ExceptionWhat(exception* error);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int CompareStrings(sbyte* left, sbyte* right);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* memset(void* destination, int value, uint size);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern HINSTANCE__* LoadLibraryA(sbyte* fileName);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int FreeLibrary(HINSTANCE__* module);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int WritePrivateProfileStringA(sbyte* section, sbyte* key, sbyte* value, sbyte* fileName);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern uint GetPrivateProfileStringA(sbyte* section, sbyte* key, sbyte* defaultValue, sbyte* buffer, uint size, sbyte* fileName);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[DllImport("mqsdk", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern uint GetPrivateProfileIntA(sbyte* section, sbyte* key, int defaultValue, sbyte* fileName);
@@ -1977,11 +2002,11 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static MQBasePlugin* GetBasePluginInstance(DotNetPluginServer* p)
 	{
-		if (*(int*)((byte*)p + 4) == 0)
+		if (*(nint*)((byte*)p + 4) == 0)
 		{
-			*(int*)((byte*)p + 4) = (int)Module1.CreateBasePlugin(p);
+			*(nint*)((byte*)p + 4) = (nint)Module1.CreateBasePlugin(p);
 		}
-		return (MQBasePlugin*)(*(int*)((byte*)p + 4));
+		return (MQBasePlugin*)(*(nint*)((byte*)p + 4));
 	}
 
 	/// <summary>

@@ -14,13 +14,13 @@ namespace std
     [SpecialName]
     public static unsafe void Transfer(NativeTransfer* P0, NativeTransfer* P1)
     {
-      Module1.aed(P0, P1);
+      Module1.NativeTransferAssign(P0, P1);
     }
   }
 }
 namespace RALRORIO.Metasequoia.Plugins
 {
-  public class Core : ICore
+  public partial class Core : ICore
   {
     /// <summary>
     /// These are unmanaged pointers that Core only stores. It never allocates or frees them, so
@@ -123,7 +123,7 @@ namespace RALRORIO.Metasequoia.Plugins
 }
 namespace RALRORIO.Metasequoia.Plugins
 {
-  public class MQStationPluginService : IStationPluginService
+  public partial class MQStationPluginService : IStationPluginService
   {
     unsafe MQStationPluginCore* proxy;
 
@@ -135,7 +135,7 @@ namespace RALRORIO.Metasequoia.Plugins
 }
 namespace RALRORIO.Metasequoia.Plugins
 {
-  public class MQCommandPluginService : ICommandPluginService
+  public partial class MQCommandPluginService : ICommandPluginService
   {
     unsafe MQCommandPluginCore* proxy;
 
@@ -154,7 +154,7 @@ namespace RALRORIO.Metasequoia.Plugins
     public unsafe virtual void RedrawScene(IScene scene)
     {
       // The scene and the stored core pointer are passed through to Module1 unchanged.
-      Module1.aiv(this.proxy, scene);
+      Module1.SetCommandScene(this.proxy, scene);
     }
   }
 }
@@ -168,7 +168,7 @@ namespace std
     [SpecialName]
     public static unsafe void Copy(NativeCopy* P0, NativeCopy* P1)
     {
-      Module1.ata(P0, P1);
+      Module1.VectorAssign(P0, P1);
     }
   }
 }

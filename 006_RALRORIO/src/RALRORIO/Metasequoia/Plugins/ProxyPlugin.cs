@@ -8,7 +8,7 @@ namespace RALRORIO.Metasequoia.Plugins
 	/// Wraps a native object; Dispose destroys it only while it belongs to no document and was not
 	/// created as a visual object.
 	/// </summary>
-	public class Object : IObject, IDisposable
+	public partial class Object : IObject, IDisposable
 	{
 		internal unsafe MQCDocument* document;
 		internal unsafe MQCObject* nativeObject;
@@ -154,7 +154,7 @@ namespace RALRORIO.Metasequoia.Plugins
 		/// <summary>指定したオブジェクトの Document 中でのインデックスを返す。</summary>
 		public virtual unsafe int IndexOf(MQCObject* obj) { return Module1.DocumentInsertObject(document, obj); }
 	}
-	public class Faces : IFaces
+	public partial class Faces : IFaces
 	{
 		private unsafe MQCDocument* document;
 		private unsafe MQCObject* nativeObject;
@@ -183,7 +183,7 @@ namespace RALRORIO.Metasequoia.Plugins
 	/// Holds the Object rather than its native pointer, so every selection call looks up the
 	/// object's index again through obj.Index.
 	/// </summary>
-	public class Vertices : IVertices
+	public partial class Vertices : IVertices
 	{
 		private unsafe MQCDocument* document;
 		private Object obj;
@@ -209,7 +209,7 @@ namespace RALRORIO.Metasequoia.Plugins
 	/// Owns its native material until an add to a document succeeds; Dispose destroys it only while
 	/// isAdded is false.
 	/// </summary>
-	public class Material : IMaterial
+	public partial class Material : IMaterial
 	{
 		internal unsafe MQCMaterial* nativeMaterial;
 		private bool isAdded = false;
