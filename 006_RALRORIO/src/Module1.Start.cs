@@ -198,27 +198,224 @@ internal partial class Module1
 	private unsafe static MQCommandPluginCore* CommandBlock() { return Kind() == PluginType.Command ? (MQCommandPluginCore*)Block() : null; }
 	private unsafe static MQStationPluginCore* StationBlock() { return (MQStationPluginCore*)Block(); }
 
-	internal unsafe static int MQInitialize() { return CommandBlock() != null ? Module1.InitializeCommandPlugin(CommandBlock()) : Module1.InitializeStationPlugin(StationBlock()); }
-	internal unsafe static void MQExit() { if (CommandBlock() != null) Module1.ExitCommandPlugin(CommandBlock()); else Module1.ExitStationPlugin(StationBlock()); }
-	internal unsafe static int MQActivate(MQCDocument* doc, int flag) { return CommandBlock() != null ? Module1.OnCommandActivating(CommandBlock(), doc, flag) : Module1.OnStationActivating(StationBlock(), doc, flag); }
-	internal unsafe static int MQIsActivated(MQCDocument* doc) { return CommandBlock() != null ? Module1.IsCommandDocumentActivated(CommandBlock(), doc) : Module1.IsStationDocumentActivated(StationBlock(), doc); }
-	internal unsafe static void MQOnDraw(MQCDocument* doc, MQCScene* scene, int width, int height) { if (CommandBlock() != null) Module1.OnCommandDraw(CommandBlock(), doc, scene, width, height); else Module1.OnStationDraw(StationBlock(), doc, scene, width, height); }
-	internal unsafe static void MQOnWindowStateChanged(MQCDocument* doc, int flag) { if (CommandBlock() != null) Module1.OnCommandWindowStateChanged(CommandBlock(), doc, flag); else Module1.OnStationWindowStateChanged(StationBlock(), doc, flag); }
-	internal unsafe static int MQOnUserMessage(MQCDocument* doc, uint product, uint id, sbyte* description, void* message) { return CommandBlock() != null ? Module1.OnCommandReceiveUserMessage(CommandBlock(), doc, product, id, description, message) : Module1.OnStationReceiveUserMessage(StationBlock(), doc, product, id, description, message); }
-	internal unsafe static void MQOnCloseDocument(MQCDocument* doc) { if (CommandBlock() != null) Module1.OnCommandCloseDocument(CommandBlock(), doc); else Module1.OnStationCloseDocument(StationBlock(), doc); }
-	internal unsafe static int MQOnUndo(MQCDocument* doc, int state) { return CommandBlock() != null ? Module1.OnCommandUndo(CommandBlock(), doc, state) : Module1.OnStationUndo(StationBlock(), doc, state); }
-	internal unsafe static int MQOnRedo(MQCDocument* doc, int state) { return CommandBlock() != null ? Module1.OnCommandRedo(CommandBlock(), doc, state) : Module1.OnStationRedo(StationBlock(), doc, state); }
-	internal unsafe static void MQOnUpdateUndo(MQCDocument* doc, int state, int size) { if (CommandBlock() != null) Module1.OnCommandUpdateUndo(CommandBlock(), doc, state, size); else Module1.OnStationUpdateUndo(StationBlock(), doc, state, size); }
-	internal unsafe static void MQOnObjectModified(MQCDocument* doc) { if (CommandBlock() != null) Module1.OnCommandObjectModified(CommandBlock(), doc); else Module1.OnStationObjectModified(StationBlock(), doc); }
-	internal unsafe static void MQOnObjectSelected(MQCDocument* doc) { if (CommandBlock() != null) Module1.OnCommandObjectSelected(CommandBlock(), doc); else Module1.OnStationObjectSelected(StationBlock(), doc); }
-	internal unsafe static void MQOnUpdateObjects(MQCDocument* doc) { if (CommandBlock() != null) Module1.OnCommandUpdateObjects(CommandBlock(), doc); else Module1.OnStationUpdateObjects(StationBlock(), doc); }
-	internal unsafe static void MQOnMaterialModified(MQCDocument* doc) { if (CommandBlock() != null) Module1.OnCommandMaterialModified(CommandBlock(), doc); else Module1.OnStationMaterialModified(StationBlock(), doc); }
-	internal unsafe static void MQOnUpdateMaterials(MQCDocument* doc) { if (CommandBlock() != null) Module1.OnCommandUpdateMaterials(CommandBlock(), doc); else Module1.OnStationUpdateMaterials(StationBlock(), doc); }
-	internal unsafe static void MQOnSceneUpdated(MQCDocument* doc, MQCScene* scene) { if (CommandBlock() != null) Module1.OnCommandSceneUpdated(CommandBlock(), doc, scene); else Module1.OnStationSceneUpdated(StationBlock(), doc, scene); }
+	internal unsafe static int MQInitialize()
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			return Module1.InitializeCommandPlugin(Module1.CommandBlock());
+		}
+		else
+		{
+			return Module1.InitializeStationPlugin(Module1.StationBlock());
+		}
+	}
 
-	internal unsafe static int MQOnLeftButtonDown(MQCDocument* doc, MQCScene* scene, MQCommandPlugin.MOUSE_BUTTON_STATE* state) { return Module1.OnCommandLeftButtonDown(CommandBlock(), doc, scene, state); }
-	internal unsafe static int MQOnLeftButtonUp(MQCDocument* doc, MQCScene* scene, MQCommandPlugin.MOUSE_BUTTON_STATE* state) { return Module1.OnCommandLeftButtonUp(CommandBlock(), doc, scene, state); }
-	internal unsafe static int MQOnMouseMove(MQCDocument* doc, MQCScene* scene, MQCommandPlugin.MOUSE_BUTTON_STATE* state) { return Module1.OnCommandMouseMove(CommandBlock(), doc, scene, state); }
+	internal unsafe static void MQExit()
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.ExitCommandPlugin(Module1.CommandBlock());
+		}
+		else
+		{
+			Module1.ExitStationPlugin(Module1.StationBlock());
+		}
+	}
+
+	internal unsafe static int MQActivate(MQCDocument* doc, int flag)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			return Module1.OnCommandActivating(Module1.CommandBlock(), doc, flag);
+		}
+		else
+		{
+			return Module1.OnStationActivating(Module1.StationBlock(), doc, flag);
+		}
+	}
+
+	internal unsafe static int MQIsActivated(MQCDocument* doc)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			return Module1.IsCommandDocumentActivated(Module1.CommandBlock(), doc);
+		}
+		else
+		{
+			return Module1.IsStationDocumentActivated(Module1.StationBlock(), doc);
+		}
+	}
+
+	internal unsafe static void MQOnDraw(MQCDocument* doc, MQCScene* scene, int width, int height)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.OnCommandDraw(Module1.CommandBlock(), doc, scene, width, height);
+		}
+		else
+		{
+			Module1.OnStationDraw(Module1.StationBlock(), doc, scene, width, height);
+		}
+	}
+
+	internal unsafe static void MQOnWindowStateChanged(MQCDocument* doc, int flag)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.OnCommandWindowStateChanged(Module1.CommandBlock(), doc, flag);
+		}
+		else
+		{
+			Module1.OnStationWindowStateChanged(Module1.StationBlock(), doc, flag);
+		}
+	}
+
+	internal unsafe static int MQOnUserMessage(MQCDocument* doc, uint product, uint id, sbyte* description, void* message)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			return Module1.OnCommandReceiveUserMessage(Module1.CommandBlock(), doc, product, id, description, message);
+		}
+		else
+		{
+			return Module1.OnStationReceiveUserMessage(Module1.StationBlock(), doc, product, id, description, message);
+		}
+	}
+
+	internal unsafe static void MQOnCloseDocument(MQCDocument* doc)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.OnCommandCloseDocument(Module1.CommandBlock(), doc);
+		}
+		else
+		{
+			Module1.OnStationCloseDocument(Module1.StationBlock(), doc);
+		}
+	}
+
+	internal unsafe static int MQOnUndo(MQCDocument* doc, int state)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			return Module1.OnCommandUndo(Module1.CommandBlock(), doc, state);
+		}
+		else
+		{
+			return Module1.OnStationUndo(Module1.StationBlock(), doc, state);
+		}
+	}
+
+	internal unsafe static int MQOnRedo(MQCDocument* doc, int state)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			return Module1.OnCommandRedo(Module1.CommandBlock(), doc, state);
+		}
+		else
+		{
+			return Module1.OnStationRedo(Module1.StationBlock(), doc, state);
+		}
+	}
+
+	internal unsafe static void MQOnUpdateUndo(MQCDocument* doc, int state, int size)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.OnCommandUpdateUndo(Module1.CommandBlock(), doc, state, size);
+		}
+		else
+		{
+			Module1.OnStationUpdateUndo(Module1.StationBlock(), doc, state, size);
+		}
+	}
+
+	internal unsafe static void MQOnObjectModified(MQCDocument* doc)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.OnCommandObjectModified(Module1.CommandBlock(), doc);
+		}
+		else
+		{
+			Module1.OnStationObjectModified(Module1.StationBlock(), doc);
+		}
+	}
+
+	internal unsafe static void MQOnObjectSelected(MQCDocument* doc)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.OnCommandObjectSelected(Module1.CommandBlock(), doc);
+		}
+		else
+		{
+			Module1.OnStationObjectSelected(Module1.StationBlock(), doc);
+		}
+	}
+
+	internal unsafe static void MQOnUpdateObjects(MQCDocument* doc)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.OnCommandUpdateObjects(Module1.CommandBlock(), doc);
+		}
+		else
+		{
+			Module1.OnStationUpdateObjects(Module1.StationBlock(), doc);
+		}
+	}
+
+	internal unsafe static void MQOnMaterialModified(MQCDocument* doc)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.OnCommandMaterialModified(Module1.CommandBlock(), doc);
+		}
+		else
+		{
+			Module1.OnStationMaterialModified(Module1.StationBlock(), doc);
+		}
+	}
+
+	internal unsafe static void MQOnUpdateMaterials(MQCDocument* doc)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.OnCommandUpdateMaterials(Module1.CommandBlock(), doc);
+		}
+		else
+		{
+			Module1.OnStationUpdateMaterials(Module1.StationBlock(), doc);
+		}
+	}
+
+	internal unsafe static void MQOnSceneUpdated(MQCDocument* doc, MQCScene* scene)
+	{
+		if (Module1.CommandBlock() != null)
+		{
+			Module1.OnCommandSceneUpdated(Module1.CommandBlock(), doc, scene);
+		}
+		else
+		{
+			Module1.OnStationSceneUpdated(Module1.StationBlock(), doc, scene);
+		}
+	}
+
+	internal unsafe static int MQOnLeftButtonDown(MQCDocument* doc, MQCScene* scene, MQCommandPlugin.MOUSE_BUTTON_STATE* state)
+	{
+		return Module1.OnCommandLeftButtonDown(Module1.CommandBlock(), doc, scene, state);
+	}
+
+	internal unsafe static int MQOnLeftButtonUp(MQCDocument* doc, MQCScene* scene, MQCommandPlugin.MOUSE_BUTTON_STATE* state)
+	{
+		return Module1.OnCommandLeftButtonUp(Module1.CommandBlock(), doc, scene, state);
+	}
+
+	internal unsafe static int MQOnMouseMove(MQCDocument* doc, MQCScene* scene, MQCommandPlugin.MOUSE_BUTTON_STATE* state)
+	{
+		return Module1.OnCommandMouseMove(Module1.CommandBlock(), doc, scene, state);
+	}
 
 	/// <summary>
 	/// The command plugin's own mouse handlers, in place of the SDK's defaults: each hands the

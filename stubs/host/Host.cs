@@ -38,7 +38,7 @@ static unsafe class Host
 	[DllImport(Library, EntryPoint = "ObjectSetFaceFlags")] static extern void SetCornerColour(IntPtr obj, int face, int corner, uint colour);
 	[DllImport(Library)] static extern void KeynoteSetFrame(int frame);
 
-	static readonly string[] typeNames = { "", "create", "object", "select", "import", "", "station", "command" };
+	static readonly string[] typeNames = { "", "import", "", "create", "object", "select", "station", "command" };
 	static Type module;
 	static IntPtr document, current;
 	static int currentIndex = -1;
@@ -112,13 +112,13 @@ static unsafe class Host
 		Console.WriteLine("product {0}, ID {1}", product, id);
 		Console.WriteLine("name: " + Text(((delegate*<sbyte*>)Export("MQGetPlugInName"))()));
 		Console.WriteLine("type: " + (type < typeNames.Length ? typeNames[type] : type.ToString()));
-		for (int i = 0; type == 4; i++)
+		for (int i = 0; type == 1; i++)
 		{
 			string fileType = Text(((delegate*<int, sbyte*>)Export("MQEnumFileType"))(i));
 			if (fileType == null) break;
 			Console.WriteLine("file type {0}: {1} (.{2})", i, fileType, Text(((delegate*<int, sbyte*>)Export("MQEnumFileExt"))(i)));
 		}
-		for (int i = 0; type != 4; i++)
+		for (int i = 0; type != 1; i++)
 		{
 			string text = Text(((delegate*<int, sbyte*>)Export("MQEnumString"))(i));
 			if (text == null) break;

@@ -24,11 +24,10 @@ public struct Vector3 {
 	}
 
 	/// <summary>
-	/// Scales the vector to length 1; a zero vector is left as it is.
+	/// Scales the vector to length 1.
 	/// </summary>
 	public void Normalize() {
 		float length = Length();
-		if (length == 0) return;
 		X /= length;
 		Y /= length;
 		Z /= length;

@@ -8,10 +8,10 @@ namespace RALRORIO.Metasequoia.Plugins
 	/// </summary>
 	public enum PluginType
 	{
-		Create = 1,
-		Object = 2,
-		Select = 3,
-		Import = 4,
+		Import = 1,
+		Create = 3,
+		Object = 4,
+		Select = 5,
 		Station = 6,
 		Command = 7,
 	}
