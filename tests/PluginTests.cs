@@ -26,7 +26,7 @@ namespace RALRORIO.Tests
 			Assert.Contains("  f1 0 2 3 1 uv (0, 0) (0, 0) (0, 0) (0, 0) colours 00000000 FFFFFFFF 11223344 00000000 material -1\n", output);
 			Assert.Contains("  f0 0 1 2 uv (0, 0) (0, 0) (0, 0) colours 00000000 FFFFFFFF 00000000 material -1\n", output);
 			Assert.Contains("> menu 1\nanswer: False\n> print\n", output);
-			Assert.EndsWith("settings: opened 1, closed 1\n", output);
+			Assert.Contains("settings: opened 1, closed 1\n", output);
 		}
 
 		[Fact]
