@@ -2043,9 +2043,8 @@ internal partial class Module1
 	/// <summary>
 	/// The search runs in two passes. First it tries the file in the dotnet subfolder whose name
 	/// matches this server's assembly, then every DLL there. For a server assembly named
-	/// Bridge.dll, the first pass looks only at dotnet\Bridge.dll. Only the folder holding the
-	/// assembly is checked for existence, so a missing dotnet subfolder makes Directory.GetFiles
-	/// throw DirectoryNotFoundException.
+	/// Bridge.dll, the first pass looks only at dotnet\Bridge.dll. A missing dotnet subfolder
+	/// throws ApplicationException naming it.
 	/// </summary>
 	internal static Type FindPluginTypeInFolder()
 	{
@@ -2055,14 +2054,14 @@ internal partial class Module1
 		Type type = null;
 		text = typeof(IPlugin).FullName;
 		text2 = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-		if (!Directory.Exists(text2))
+		string pathName = text2 + "\\dotnet";
+		if (!Directory.Exists(pathName))
 		{
 			// The message names the folder that wasn't found.
-			throw new ApplicationException("プラグインフォルダ\"" + text2 + "\"が見つかりませんでした。");
+			throw new ApplicationException("プラグインフォルダ\"" + pathName + "\"が見つかりませんでした。");
 		}
 		string location = Assembly.GetAssembly(typeof(DotNetPluginServer)).Location;
 		string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(location);
-		string pathName = text2 + "\\dotnet";
 		array = Directory.GetFiles(pathName, fileNameWithoutExtension + ".dll");
 		type = Module1.FindPluginType(array, text);
 		// The second pass includes the file already tried in the first.

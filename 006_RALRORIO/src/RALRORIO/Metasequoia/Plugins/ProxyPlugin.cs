@@ -53,10 +53,11 @@ namespace RALRORIO.Metasequoia.Plugins
 		/// <summary>ドキュメントに追加したオブジェクトのインデックスを返す。</summary>
 		public unsafe int AddToDocument(MQCDocument* document)
 		{
-			// Setting the document before the add hands ownership over, so a later Dispose no
-			// longer destroys the native object.
-			this.document = document;
-			return Module1.DocumentAddObject(document, nativeObject);
+			int result = Module1.DocumentAddObject(document, nativeObject);
+			// Only a successful add hands ownership over; a negative result leaves no document set,
+			// so Dispose still destroys the native object.
+			if (result >= 0) this.document = document;
+			return result;
 		}
 
 		public virtual unsafe bool IsLocked
@@ -302,7 +303,7 @@ namespace RALRORIO.Metasequoia.Plugins
 			set { Module1.DocumentSetSceneIndex(document, value); }
 		}
 
-		public virtual unsafe IMaterial this[int index] { get { return new Material(document, Module1.DocumentGetMaterial(document, index)); } }
+		public virtual unsafe IMaterial this[int index] { get { return new Material(document, Module1.DocumentGetMaterial(document, index)) { IsAdded = true }; } }
 		/// <summary>マテリアルを Document に追加する。
 		/// 戻り値は追加された Material のインデックス</summary>
 		public virtual unsafe int Add(IMaterial value) { return ((Material)value).AddToDocument(document); }
