@@ -52,9 +52,9 @@ namespace CommandPluginDotNet
 		}
 		public override bool OnDeactivating(IDocument document)
 		{
-			// The window is only hidden here, not disposed; the field keeps the old Form until the
-			// next activation replaces it.
+			// The window is hidden and released here; the next activation makes a new one.
 			window.Hide();
+			window.Dispose();
 			((IStationPluginService)Service).DeleteVisualObject(document, axisXVisual);
 			((IStationPluginService)Service).DeleteVisualObject(document, axisYVisual);
 			((IStationPluginService)Service).DeleteVisualObject(document, axisZVisual);
