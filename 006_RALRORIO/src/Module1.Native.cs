@@ -107,10 +107,10 @@ internal partial class Module1
 	/// <summary>
 	/// Opens the plugin's settings.
 	/// </summary>
-	[DllImport("mqsdk", EntryPoint = "BasePluginBeginSetting")]
+	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern MQSetting* amx(MQBasePlugin* plugin);
+	public unsafe static extern MQSetting* BasePluginBeginSetting(MQBasePlugin* plugin);
 
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -122,7 +122,7 @@ internal partial class Module1
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void aiu(MQCommandPluginCore* plugin, string text);
+	public unsafe static extern void CommandPluginSetStatusText(MQCommandPluginCore* plugin, string text);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]

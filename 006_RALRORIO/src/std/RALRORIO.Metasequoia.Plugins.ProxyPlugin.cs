@@ -64,7 +64,7 @@ namespace RALRORIO.Metasequoia.Plugins
       // Settings receives the result of the Module1 call on the proxy viewed as an MQBasePlugin,
       // plus the raw proxy pointer. So Proxy must be set to a live PluginProxy before this is
       // called; the pointer is not checked for null.
-      var settings = (ISettings) new Settings(Module1.amx((MQBasePlugin*) this.proxy), this.proxy);
+      var settings = (ISettings) new Settings(Module1.BasePluginBeginSetting((MQBasePlugin*) this.proxy), this.proxy);
       return settings;
     }
   }
@@ -148,7 +148,7 @@ namespace RALRORIO.Metasequoia.Plugins
     {
       // The managed string and the stored core pointer go straight to Module1. Any marshalling of
       // the text to the native side happens there.
-      Module1.aiu(this.proxy, text);
+      Module1.CommandPluginSetStatusText(this.proxy, text);
     }
 
     public unsafe virtual void RedrawScene(IScene scene)
