@@ -238,7 +238,7 @@ internal partial class Module1
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int DocumentAddRef(MQCDocument* document);
+	public unsafe static extern int DocumentGetObjectCount(MQCDocument* document);
 
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -247,11 +247,11 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int DocumentGetObjectCount(MQCDocument* document);
+	public unsafe static extern int DocumentGetCurrentObjectIndex(MQCDocument* document);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void DocumentSetCurrent(MQCDocument* document, int index);
+	public unsafe static extern void DocumentSetCurrentObjectIndex(MQCDocument* document, int index);
 
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -265,7 +265,7 @@ internal partial class Module1
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int DocumentInsertObject(MQCDocument* document, MQCObject* obj);
+	public unsafe static extern int DocumentGetObjectIndex(MQCDocument* document, MQCObject* obj);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -277,11 +277,11 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int DocumentGetSceneCount(MQCDocument* document);
+	public unsafe static extern int DocumentGetCurrentMaterialIndex(MQCDocument* document);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void DocumentSetSceneIndex(MQCDocument* document, int index);
+	public unsafe static extern void DocumentSetCurrentMaterialIndex(MQCDocument* document, int index);
 
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -294,20 +294,20 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void DocumentClear(MQCDocument* document);
+	public unsafe static extern void DocumentCompact(MQCDocument* document);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int DocumentGetFlag(MQCDocument* document, int index, int value);
+	public unsafe static extern int DocumentSelectVertex(MQCDocument* document, int objectIndex, int vertexIndex);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int DocumentGetValue(MQCDocument* document, int index, int value);
+	public unsafe static extern int DocumentDeselectVertex(MQCDocument* document, int objectIndex, int vertexIndex);
 
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int DocumentSetValue(MQCDocument* document, int index, int value);
+	public unsafe static extern int DocumentIsVertexSelected(MQCDocument* document, int objectIndex, int vertexIndex);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -383,7 +383,7 @@ internal partial class Module1
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int ObjectGetFace(MQCObject* obj, int index);
+	public unsafe static extern int ObjectGetFacePointCount(MQCObject* obj, int index);
 
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -401,7 +401,7 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ObjectGetFaceFlags(MQCObject* obj, int index);
+	public unsafe static extern uint ObjectGetFaceUniqueID(MQCObject* obj, int index);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -414,11 +414,11 @@ internal partial class Module1
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int ObjectGetEdge(MQCObject* obj, int index, int* edge);
+	public unsafe static extern int ObjectAddFace(MQCObject* obj, int count, int* points);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int ObjectSetVisible(MQCObject* obj, int index, [MarshalAs(UnmanagedType.U1)] bool visible);
+	public unsafe static extern int ObjectDeleteFace(MQCObject* obj, int index, [MarshalAs(UnmanagedType.U1)] bool removeVertices);
 
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -432,23 +432,23 @@ internal partial class Module1
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void ObjectSetFaceFlags(MQCObject* obj, int index, int count, uint flags);
+	public unsafe static extern void ObjectSetFaceVertexColor(MQCObject* obj, int face, int vertex, uint color);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ObjectGetId(MQCObject* obj);
+	public unsafe static extern uint ObjectGetVisible(MQCObject* obj);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void ObjectSetId(MQCObject* obj, uint id);
+	public unsafe static extern void ObjectSetVisible(MQCObject* obj, uint visible);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int ObjectGetType(MQCObject* obj);
+	public unsafe static extern int ObjectGetLocking(MQCObject* obj);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void ObjectSetType(MQCObject* obj, int type);
+	public unsafe static extern void ObjectSetLocking(MQCObject* obj, int locking);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -461,12 +461,12 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int ObjectGetMaterialCount(MQCObject* obj);
+	public unsafe static extern int ObjectGetColorEnabled(MQCObject* obj);
 
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void ObjectSetSmoothing(MQCObject* obj, int value);
+	public unsafe static extern void ObjectSetColorEnabled(MQCObject* obj, int value);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -478,7 +478,7 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint MaterialGetFlags(MQCMaterial* material);
+	public unsafe static extern uint MaterialGetUniqueID(MQCMaterial* material);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -498,11 +498,11 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern float MaterialGetSpecular(MQCMaterial* material);
+	public unsafe static extern float MaterialGetEmission(MQCMaterial* material);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern float MaterialGetEmission(MQCMaterial* material);
+	public unsafe static extern float MaterialGetSpecular(MQCMaterial* material);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -547,12 +547,12 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void MaterialSetSpecular(MQCMaterial* material, float value);
+	public unsafe static extern void MaterialSetEmission(MQCMaterial* material, float value);
 
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void MaterialSetEmission(MQCMaterial* material, float value);
+	public unsafe static extern void MaterialSetSpecular(MQCMaterial* material, float value);
 
 	[DllImport("mqsdk")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]

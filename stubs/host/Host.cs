@@ -30,12 +30,12 @@ static unsafe class Host
 	[DllImport(Library)] static extern IntPtr HostDescribe(IntPtr document);
 	[DllImport(Library)] static extern IntPtr DocumentGetScene(IntPtr document, int index);
 	[DllImport(Library)] static extern int DocumentAddObject(IntPtr document, IntPtr obj);
-	[DllImport(Library, EntryPoint = "DocumentGetFlag")] static extern int SelectVertex(IntPtr document, int obj, int vertex);
+	[DllImport(Library, EntryPoint = "DocumentSelectVertex")] static extern int SelectVertex(IntPtr document, int obj, int vertex);
 	[DllImport(Library)] static extern IntPtr ObjectCreate();
 	[DllImport(Library)] static extern void ObjectSetName(IntPtr obj, byte[] name, int size);
 	[DllImport(Library)] static extern int ObjectAddVertex(IntPtr obj, Point3 point);
-	[DllImport(Library, EntryPoint = "ObjectGetEdge")] static extern int AddFace(IntPtr obj, int count, int[] points);
-	[DllImport(Library, EntryPoint = "ObjectSetFaceFlags")] static extern void SetCornerColour(IntPtr obj, int face, int corner, uint colour);
+	[DllImport(Library, EntryPoint = "ObjectAddFace")] static extern int AddFace(IntPtr obj, int count, int[] points);
+	[DllImport(Library, EntryPoint = "ObjectSetFaceVertexColor")] static extern void SetCornerColour(IntPtr obj, int face, int corner, uint colour);
 	[DllImport(Library)] static extern void KeynoteSetFrame(int frame);
 
 	static readonly string[] typeNames = { "", "import", "", "create", "object", "select", "station", "command" };

@@ -2,8 +2,7 @@
  * Stand-in for the 3D modeler's side of the plug-in interface (the modeler is not rebuilt).
  * It is the library that the proxy's DllImport("mqsdk") lines name: the document (objects,
  * vertices, faces, materials, vertex selection, one scene), visual objects, a hit test under one
- * fixed projection, user messages, plug-in settings and the proxy's string buffers. Each function
- * does what its caller in the proxy uses it for, which its name does not always say. The same
+ * fixed projection, user messages, plug-in settings and the proxy's string buffers. The same
  * library holds a stand-in of the Keynote station plug-in (product 3172082907, ID 44), which
  * answers the user messages sent to it. The host program (stubs/host) keeps its document here.
  */
@@ -91,7 +90,7 @@ Document *HostNewDocument(void)
 	return d;
 }
 Scene *DocumentGetScene(Document *d, int index) { return index == 0 ? &d->scene : NULL; }
-int DocumentAddRef(Document *d) { return d->objectCount; } /* the object count */
+int DocumentGetObjectCount(Document *d) { return d->objectCount; }
 Object *DocumentGetObject(Document *d, int index)
 {
 	return index >= 0 && index < d->objectCount ? d->objects[index] : NULL;
@@ -102,7 +101,7 @@ int DocumentAddObject(Document *d, Object *o)
 	d->objects[d->objectCount] = o;
 	return d->objectCount++;
 }
-int DocumentInsertObject(Document *d, Object *o) /* the index of the object */
+int DocumentGetObjectIndex(Document *d, Object *o)
 {
 	for (int i = 0; i < d->objectCount; i++)
 		if (d->objects[i] == o) return i;
@@ -119,12 +118,12 @@ static unsigned char *selection(Document *d, int object, int vertex)
 	Object *o = DocumentGetObject(d, object);
 	return o && vertex >= 0 && vertex < o->vertexCount ? &o->selected[vertex] : NULL;
 }
-int DocumentSetValue(Document *d, int object, int vertex) /* whether the vertex is selected */
+int DocumentIsVertexSelected(Document *d, int object, int vertex)
 {
 	unsigned char *s = selection(d, object, vertex);
 	return s ? *s : 0;
 }
-int DocumentGetFlag(Document *d, int object, int vertex) /* selects the vertex */
+int DocumentSelectVertex(Document *d, int object, int vertex)
 {
 	unsigned char *s = selection(d, object, vertex);
 	if (s) *s = 1;
@@ -146,7 +145,7 @@ int ObjectAddVertex(Object *o, MQPoint p)
 	return o->vertexCount++;
 }
 int ObjectGetFaceCount(Object *o) { return o->faceCount; }
-int ObjectGetFace(Object *o, int face) /* the point count of the face */
+int ObjectGetFacePointCount(Object *o, int face)
 {
 	return face >= 0 && face < o->faceCount ? o->faces[face].count : 0;
 }
@@ -154,7 +153,7 @@ void ObjectGetFaceVertices(Object *o, int face, int *points)
 {
 	memcpy(points, o->faces[face].points, o->faces[face].count * sizeof(int));
 }
-int ObjectGetEdge(Object *o, int count, const int *points) /* adds a face; -1 where it can't */
+int ObjectAddFace(Object *o, int count, const int *points) /* -1 where it can't */
 {
 	if (count < 2 || count > MAX_POINTS) return -1;
 	for (int i = 0; i < count; i++)
@@ -172,13 +171,13 @@ void ObjectSetCoordinate(Object *o, int face, const MQCoordinate *uv)
 	memcpy(o->faces[face].uv, uv, o->faces[face].count * sizeof(MQCoordinate));
 }
 void ObjectSetMaterialIndex(Object *o, int face, int material) { o->faces[face].material = material; }
-void ObjectSetFaceFlags(Object *o, int face, int corner, unsigned color) /* a corner's colour */
+void ObjectSetFaceVertexColor(Object *o, int face, int corner, unsigned color)
 {
 	if (face >= 0 && face < o->faceCount && corner >= 0 && corner < o->faces[face].count)
 		o->faces[face].colors[corner] = color;
 }
 void ObjectSetColor(Object *o, MQColor color) { o->color = color; }
-void ObjectSetSmoothing(Object *o, int enabled) { o->colorEnabled = enabled; } /* colour enabled */
+void ObjectSetColorEnabled(Object *o, int enabled) { o->colorEnabled = enabled; }
 
 /* Materials. */
 Material *MaterialCreate(void)
@@ -195,7 +194,7 @@ void MaterialSetColor(Material *m, MQColor color) { m->color = color; }
 void MaterialSetAlpha(Material *m, float value) { m->alpha = value; }
 void MaterialSetDiffuse(Material *m, float value) { m->diffuse = value; }
 void MaterialSetAmbient(Material *m, float value) { m->ambient = value; }
-void MaterialSetEmission(Material *m, float value) { m->specular = value; } /* Material.Specular */
+void MaterialSetSpecular(Material *m, float value) { m->specular = value; }
 void MaterialSetPower(Material *m, float value) { m->power = value; }
 
 /* The plug-in's host services. The host has no main window of its own. */

@@ -37,7 +37,7 @@ namespace RALRORIO.Metasequoia.Plugins
 
 		public virtual unsafe int Add(int[] points, int start, int count)
 		{
-			fixed (int* p = &points[start]) return Module1.ObjectGetEdge(nativeObject, count, p);
+			fixed (int* p = &points[start]) return Module1.ObjectAddFace(nativeObject, count, p);
 		}
 
 		/// <summary>One coordinate for each point of the face, in its order.</summary>

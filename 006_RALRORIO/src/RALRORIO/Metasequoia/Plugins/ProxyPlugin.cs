@@ -36,7 +36,7 @@ namespace RALRORIO.Metasequoia.Plugins
 			return new Object(null, nativeObject) { asVisual = true };
 		}
 
-		public virtual unsafe int Index { get { return Module1.DocumentInsertObject(document, nativeObject); } }
+		public virtual unsafe int Index { get { return Module1.DocumentGetObjectIndex(document, nativeObject); } }
 		public virtual IVertices Vertices { get { return vertices; } }
 		public virtual IFaces Faces { get { return faces; } }
 
@@ -63,25 +63,25 @@ namespace RALRORIO.Metasequoia.Plugins
 		public virtual unsafe bool IsLocked
 		{
 			[return: MarshalAs(UnmanagedType.U1)]
-			get { return Module1.ObjectGetType(nativeObject) != 0; }
+			get { return Module1.ObjectGetLocking(nativeObject) != 0; }
 			[param: MarshalAs(UnmanagedType.U1)]
-			set { Module1.ObjectSetType(nativeObject, value ? 1 : 0); }
+			set { Module1.ObjectSetLocking(nativeObject, value ? 1 : 0); }
 		}
 
 		public virtual unsafe bool Visible
 		{
 			[return: MarshalAs(UnmanagedType.U1)]
-			get { return Module1.ObjectGetId(nativeObject) != 0; }
+			get { return Module1.ObjectGetVisible(nativeObject) != 0; }
 			[param: MarshalAs(UnmanagedType.U1)]
-			set { Module1.ObjectSetId(nativeObject, value ? uint.MaxValue : 0); }
+			set { Module1.ObjectSetVisible(nativeObject, value ? uint.MaxValue : 0); }
 		}
 
 		public virtual unsafe bool ColorEnabled
 		{
 			[return: MarshalAs(UnmanagedType.U1)]
-			get { return Module1.ObjectGetMaterialCount(nativeObject) != 0; }
+			get { return Module1.ObjectGetColorEnabled(nativeObject) != 0; }
 			[param: MarshalAs(UnmanagedType.U1)]
-			set { Module1.ObjectSetSmoothing(nativeObject, value ? 1 : 0); }
+			set { Module1.ObjectSetColorEnabled(nativeObject, value ? 1 : 0); }
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace RALRORIO.Metasequoia.Plugins
 			this.document = document;
 		}
 
-		public virtual unsafe int Count { get { return Module1.DocumentAddRef(document); } }
+		public virtual unsafe int Count { get { return Module1.DocumentGetObjectCount(document); } }
 
 		public virtual unsafe IObject this[int index]
 		{
@@ -124,8 +124,8 @@ namespace RALRORIO.Metasequoia.Plugins
 
 		public virtual unsafe int CurrentIndex
 		{
-			get { return Module1.DocumentGetObjectCount(document); }
-			set { Module1.DocumentSetCurrent(document, value); }
+			get { return Module1.DocumentGetCurrentObjectIndex(document); }
+			set { Module1.DocumentSetCurrentObjectIndex(document, value); }
 		}
 
 		public virtual unsafe IObject Current
@@ -136,12 +136,12 @@ namespace RALRORIO.Metasequoia.Plugins
 				// A null value passes -1 instead of looking up an index.
 				if (value == null)
 				{
-					Module1.DocumentSetSceneIndex(document, -1);
+					Module1.DocumentSetCurrentMaterialIndex(document, -1);
 					return;
 				}
 				// The value must be an Object; any other IObject implementation throws
 				// InvalidCastException here.
-				CurrentIndex = Module1.DocumentInsertObject(document, ((Object)value).nativeObject);
+				CurrentIndex = Module1.DocumentGetObjectIndex(document, ((Object)value).nativeObject);
 			}
 		}
 
@@ -153,7 +153,7 @@ namespace RALRORIO.Metasequoia.Plugins
 		public virtual unsafe void RemoveAt(int index) { Module1.DocumentRemoveObject(document, index); }
 
 		/// <summary>指定したオブジェクトの Document 中でのインデックスを返す。</summary>
-		public virtual unsafe int IndexOf(MQCObject* obj) { return Module1.DocumentInsertObject(document, obj); }
+		public virtual unsafe int IndexOf(MQCObject* obj) { return Module1.DocumentGetObjectIndex(document, obj); }
 	}
 	public partial class Faces : IFaces
 	{
@@ -163,9 +163,9 @@ namespace RALRORIO.Metasequoia.Plugins
 		internal unsafe Faces(MQCObject* nativeObject) { this.nativeObject = nativeObject; }
 
 		public virtual unsafe int Count { get { return Module1.ObjectGetFaceCount(nativeObject); } }
-		public virtual unsafe int GetFacePointCount(int face) { return Module1.ObjectGetFace(nativeObject, face); }
-		public virtual unsafe void SetFaceVertexColor(int face, int vertex, uint color) { Module1.ObjectSetFaceFlags(nativeObject, face, vertex, color); }
-		public virtual unsafe uint GetFaceUniqueID(int face) { return Module1.ObjectGetFaceFlags(nativeObject, face); }
+		public virtual unsafe int GetFacePointCount(int face) { return Module1.ObjectGetFacePointCount(nativeObject, face); }
+		public virtual unsafe void SetFaceVertexColor(int face, int vertex, uint color) { Module1.ObjectSetFaceVertexColor(nativeObject, face, vertex, color); }
+		public virtual unsafe uint GetFaceUniqueID(int face) { return Module1.ObjectGetFaceUniqueID(nativeObject, face); }
 
 		public virtual unsafe int GetFaceIndexFromUniqueID(uint uniqueID) { return Module1.ObjectFindFace(nativeObject, uniqueID); }
 
@@ -173,7 +173,7 @@ namespace RALRORIO.Metasequoia.Plugins
 		/// <param name="index">削除する面のインデックス</param>
 		/// <param name="removeVertices">面に含まれない頂点を削除するかどうか</param>
 		public virtual unsafe void RemoveAt(int index, [MarshalAs(UnmanagedType.U1)] bool removeVertices)
-		{ Module1.ObjectSetVisible(nativeObject, index, removeVertices); }
+		{ Module1.ObjectDeleteFace(nativeObject, index, removeVertices); }
 		/// <summary>面に材質を設定する。</summary>
 		public virtual unsafe void SetFaceMaterial(int face, int material) { Module1.ObjectSetMaterialIndex(nativeObject, face, material); }
 		/// <summary>面に割り当てられた材質を返す。</summary>
@@ -197,11 +197,11 @@ namespace RALRORIO.Metasequoia.Plugins
 
 		public virtual unsafe int Count { get { return Module1.ObjectGetVertexCount(obj.nativeObject); } }
 		[return: MarshalAs(UnmanagedType.U1)]
-		public virtual unsafe bool IsSelected(int index) { return Module1.DocumentSetValue(document, obj.Index, index) != 0; }
+		public virtual unsafe bool IsSelected(int index) { return Module1.DocumentIsVertexSelected(document, obj.Index, index) != 0; }
 		[return: MarshalAs(UnmanagedType.U1)]
-		public virtual unsafe bool Deselect(int index) { return Module1.DocumentGetValue(document, obj.Index, index) != 0; }
+		public virtual unsafe bool Deselect(int index) { return Module1.DocumentDeselectVertex(document, obj.Index, index) != 0; }
 		[return: MarshalAs(UnmanagedType.U1)]
-		public virtual unsafe bool Select(int index) { return Module1.DocumentGetFlag(document, obj.Index, index) != 0; }
+		public virtual unsafe bool Select(int index) { return Module1.DocumentSelectVertex(document, obj.Index, index) != 0; }
 		[return: MarshalAs(UnmanagedType.U1)]
 		public virtual unsafe bool Erase(int index) { return Module1.ObjectRemoveVertex(obj.nativeObject, index) != 0; }
 	}
@@ -235,7 +235,7 @@ namespace RALRORIO.Metasequoia.Plugins
 		}
 
 
-		public virtual unsafe uint UniqueID { get { return Module1.MaterialGetFlags(nativeMaterial); } }
+		public virtual unsafe uint UniqueID { get { return Module1.MaterialGetUniqueID(nativeMaterial); } }
 
 		public virtual unsafe float Alpha
 		{
@@ -254,13 +254,13 @@ namespace RALRORIO.Metasequoia.Plugins
 		}
 		public virtual unsafe float Emissive
 		{
-			get { return Module1.MaterialGetSpecular(nativeMaterial); }
-			set { Module1.MaterialSetSpecular(nativeMaterial, value); }
+			get { return Module1.MaterialGetEmission(nativeMaterial); }
+			set { Module1.MaterialSetEmission(nativeMaterial, value); }
 		}
 		public virtual unsafe float Specular
 		{
-			get { return Module1.MaterialGetEmission(nativeMaterial); }
-			set { Module1.MaterialSetEmission(nativeMaterial, value); }
+			get { return Module1.MaterialGetSpecular(nativeMaterial); }
+			set { Module1.MaterialSetSpecular(nativeMaterial, value); }
 		}
 		public virtual unsafe float SpecularPower
 		{
@@ -299,8 +299,8 @@ namespace RALRORIO.Metasequoia.Plugins
 		public virtual unsafe int Count { get { return Module1.DocumentGetMaterialCount(document); } }
 		public virtual unsafe int CurrentIndex
 		{
-			get { return Module1.DocumentGetSceneCount(document); }
-			set { Module1.DocumentSetSceneIndex(document, value); }
+			get { return Module1.DocumentGetCurrentMaterialIndex(document); }
+			set { Module1.DocumentSetCurrentMaterialIndex(document, value); }
 		}
 
 		public virtual unsafe IMaterial this[int index] { get { return new Material(document, Module1.DocumentGetMaterial(document, index)) { IsAdded = true }; } }
@@ -353,7 +353,7 @@ namespace RALRORIO.Metasequoia.Plugins
 		public virtual IMaterials Materials { get { return materials; } }
 		public virtual IScenes Scenes { get { return scenes; } }
 
-		public virtual unsafe void Compact() { Module1.DocumentClear(nativeDocument); }
+		public virtual unsafe void Compact() { Module1.DocumentCompact(nativeDocument); }
 	}
 
 	/// <summary>
