@@ -688,16 +688,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsProcessDetaching()
 	{
-		int num;
-		if (Module1.__native_dllmain_reason == uint.MaxValue)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		return num != 0;
+		return Module1.__native_dllmain_reason != uint.MaxValue;
 	}
 
 	/// <summary>
@@ -722,16 +713,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsRuntimeShuttingDown()
 	{
-		int num;
-		if (Module1.__native_vcclrit_reason == uint.MaxValue)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		return num != 0;
+		return Module1.__native_vcclrit_reason != uint.MaxValue;
 	}
 
 	/// <summary>
@@ -742,43 +724,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsRuntimeActive()
 	{
-		bool result = false;
-		int num;
-		if (Module1.__native_dllmain_reason == uint.MaxValue)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		if (num == 0)
-		{
-			result = true;
-		}
-		else
-		{
-			int num2;
-			if (Module1.__native_vcclrit_reason == uint.MaxValue)
-			{
-				num2 = 0;
-			}
-			else
-			{
-				num2 = 1;
-			}
-			int num3;
-			if (num2 != 0 || (Module1.__native_dllmain_reason != 1 && Module1.__native_dllmain_reason != 0))
-			{
-				num3 = 1;
-			}
-			else
-			{
-				num3 = 0;
-			}
-			result = (num3 != 0);
-		}
-		return result;
+		return Module1.__native_dllmain_reason == uint.MaxValue || Module1.__native_vcclrit_reason != uint.MaxValue || (Module1.__native_dllmain_reason != 1 && Module1.__native_dllmain_reason != 0);
 	}
 
 	/// <summary>
@@ -786,7 +732,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int NoOpCallback(void* cookie)
 	{
-		GC.KeepAlive((object)int.MaxValue);
+		GC.KeepAlive(int.MaxValue);
 		return 0;
 	}
 
@@ -798,16 +744,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool ShouldRunExitHandlers()
 	{
-		int num;
-		if ((HasAppDomainExitList() && !Module1.isAppDomainInitialized) || (HasProcessExitList() && !Module1.isProcessInitialized && Module1.__native_startup_state == __enative_startup_state.uninitialized))
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		return num != 0;
+		return (HasAppDomainExitList() && !Module1.isAppDomainInitialized) || (HasProcessExitList() && !Module1.isProcessInitialized && Module1.__native_startup_state == __enative_startup_state.uninitialized);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -905,9 +842,9 @@ internal partial class Module1
 		{
 			// The decremented count is captured here, and the unload decision below uses this
 			// value rather than a fresh read.
-			int num = Interlocked.Decrement(ref Module1.moduleRefCount);
+			int remaining = Interlocked.Decrement(ref Module1.moduleRefCount);
 			Module1._app_exit_callback();
-			if (num == 0)
+			if (remaining == 0)
 			{
 				Module1.UnloadModule();
 			}
@@ -925,9 +862,9 @@ internal partial class Module1
 	{
 		try
 		{
-			int num = Interlocked.Decrement(ref Module1.moduleRefCount);
+			int remaining = Interlocked.Decrement(ref Module1.moduleRefCount);
 			Module1.RunAppExitCallback();
-			if (num == 0)
+			if (remaining == 0)
 			{
 				Module1.UnloadModule();
 			}
@@ -1008,28 +945,28 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static StringRoot* AllocateGCHandleSlot(StringRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeGCHandleSlot(StringRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static StringRoot* SetGCHandleMessage(StringRoot* p, string message)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = message;
 		return p;
 	}
 
 	internal unsafe static string GetGCHandleMessage(StringRoot* p)
 	{
-		return (string)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (string)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	[SpecialName]
@@ -1125,9 +1062,9 @@ internal partial class Module1
 		Module1.FacetNodeDestructor(_Pnodearg);
 		if ((_Pandarg & 1) != 0)
 		{
-			Module1.delete((void*)_Pnodearg);
+			Module1.delete(_Pnodearg);
 		}
-		return (void*)_Pnodearg;
+		return _Pnodearg;
 	}
 
 	/// <summary>
@@ -1162,7 +1099,7 @@ internal partial class Module1
 			// The node is freed here only if building it threw before the flag was set.
 			if (!flag)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 		}
 		Module1.facetListHead = head;
@@ -1199,16 +1136,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static bool HasManagedObject()
 	{
-		int num;
-		if (Module1.GetManagedObjectTarget() == null)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		return num != 0;
+		return Module1.GetManagedObjectTarget() != null;
 	}
 
 	/// <summary>
@@ -1313,9 +1241,8 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_m()
 	{
-		bool flag = true;
 		int result = 0;
-		if (Module1.EnsureAndCheckObject() == flag)
+		if (Module1.EnsureAndCheckObject())
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
 			Module1.onExitBegin = (delegate*<void>*)((nint)Module1._encode_pointer(intPtr.ToPointer()));
@@ -1333,8 +1260,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_app_domain()
 	{
-		bool flag = true;
-		if (Module1.EnsureAndCheckObject() == flag)
+		if (Module1.EnsureAndCheckObject())
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
 			Module1.__onexitbegin_app_domain = (delegate*<void>*)((nint)Module1._encode_pointer(intPtr.ToPointer()));
@@ -1358,8 +1284,8 @@ internal partial class Module1
 	internal unsafe static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
 	{
 		ModuleHandle moduleHandle = Module1.GetThisModuleHandle();
-		RuntimeMethodHandle d = moduleHandle.ResolveMethodHandle((int)methodToken);
-		IntPtr functionPointer = d.GetFunctionPointer();
+		RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)methodToken);
+		IntPtr functionPointer = methodHandle.GetFunctionPointer();
 		return (delegate*<void*>)functionPointer.ToPointer();
 	}
 
@@ -1397,7 +1323,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void SetCreatePlugin(MQCreatePluginCore* p, Plugin obj)
 	{
-		Module1.SetCreatePluginSlot((CreatePluginRoot*)((IntPtr)p - 4 + 8), (CreatePlugin)(object)obj);
+		Module1.SetCreatePluginSlot((CreatePluginRoot*)((IntPtr)p - 4 + 8), (CreatePlugin)obj);
 	}
 
 	internal unsafe static IPluginService GetCreatePluginService(MQCreatePluginCore* p)
@@ -1411,8 +1337,8 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void GetCreatePluginIds(MQCreatePluginCore* p, uint* Product, uint* ID)
 	{
-		*(int*)Product = (int)Module1.GetCreatePluginSlotValue((CreatePluginRoot*)((IntPtr)p + 8)).Product;
-		*(int*)ID = (int)Module1.GetCreatePluginSlotValue((CreatePluginRoot*)((IntPtr)p + 8)).ID;
+		*Product = Module1.GetCreatePluginSlotValue((CreatePluginRoot*)((IntPtr)p + 8)).Product;
+		*ID = Module1.GetCreatePluginSlotValue((CreatePluginRoot*)((IntPtr)p + 8)).ID;
 	}
 
 	/// <summary>
@@ -1442,7 +1368,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int ExecuteCreatePlugin(MQCreatePluginCore* p, int index, MQCDocument* doc)
 	{
-		return Module1.GetCreatePluginSlotValue((CreatePluginRoot*)((IntPtr)p + 8)).Execute(index, (IDocument)new Document(doc)) ? 1 : 0;
+		return Module1.GetCreatePluginSlotValue((CreatePluginRoot*)((IntPtr)p + 8)).Execute(index, new Document(doc)) ? 1 : 0;
 	}
 
 	/// <summary>
@@ -1462,7 +1388,7 @@ internal partial class Module1
 
 	internal unsafe static void SetSelectPlugin(MQSelectPluginCore* p, Plugin obj)
 	{
-		Module1.SetSelectPluginSlot((SelectPluginRoot*)((IntPtr)p - 4 + 8), (SelectPlugin)(object)obj);
+		Module1.SetSelectPluginSlot((SelectPluginRoot*)((IntPtr)p - 4 + 8), (SelectPlugin)obj);
 	}
 
 	internal unsafe static IPluginService GetSelectPluginService(MQSelectPluginCore* p)
@@ -1472,8 +1398,8 @@ internal partial class Module1
 
 	internal unsafe static void GetSelectPluginIds(MQSelectPluginCore* p, uint* Product, uint* ID)
 	{
-		*(int*)Product = (int)Module1.GetSelectPluginSlotValue((SelectPluginRoot*)((IntPtr)p + 8)).Product;
-		*(int*)ID = (int)Module1.GetSelectPluginSlotValue((SelectPluginRoot*)((IntPtr)p + 8)).ID;
+		*Product = Module1.GetSelectPluginSlotValue((SelectPluginRoot*)((IntPtr)p + 8)).Product;
+		*ID = Module1.GetSelectPluginSlotValue((SelectPluginRoot*)((IntPtr)p + 8)).ID;
 	}
 
 	internal unsafe static sbyte* GetSelectPluginName(MQSelectPluginCore* p)
@@ -1495,7 +1421,7 @@ internal partial class Module1
 
 	internal unsafe static int ExecuteSelectPlugin(MQSelectPluginCore* p, int index, MQCDocument* doc)
 	{
-		return (!Module1.GetSelectPluginSlotValue((SelectPluginRoot*)((IntPtr)p + 8)).Execute(index, (IDocument)new Document(doc))) ? 0 : 1;
+		return Module1.GetSelectPluginSlotValue((SelectPluginRoot*)((IntPtr)p + 8)).Execute(index, new Document(doc)) ? 1 : 0;
 	}
 
 	internal unsafe static void ReleaseSelectPlugin(MQSelectPlugin* p)
@@ -1505,7 +1431,7 @@ internal partial class Module1
 
 	internal unsafe static void SetObjectPlugin(MQObjectPluginCore* p, Plugin obj)
 	{
-		Module1.SetObjectPluginSlot((ObjectPluginRoot*)((IntPtr)p - 4 + 8), (ObjectPlugin)(object)obj);
+		Module1.SetObjectPluginSlot((ObjectPluginRoot*)((IntPtr)p - 4 + 8), (ObjectPlugin)obj);
 	}
 
 	internal unsafe static IPluginService GetObjectPluginService(MQObjectPluginCore* p)
@@ -1515,8 +1441,8 @@ internal partial class Module1
 
 	internal unsafe static void GetObjectPluginIds(MQObjectPluginCore* p, uint* Product, uint* ID)
 	{
-		*(int*)Product = (int)Module1.GetObjectPluginSlotValue((ObjectPluginRoot*)((IntPtr)p + 8)).Product;
-		*(int*)ID = (int)Module1.GetObjectPluginSlotValue((ObjectPluginRoot*)((IntPtr)p + 8)).ID;
+		*Product = Module1.GetObjectPluginSlotValue((ObjectPluginRoot*)((IntPtr)p + 8)).Product;
+		*ID = Module1.GetObjectPluginSlotValue((ObjectPluginRoot*)((IntPtr)p + 8)).ID;
 	}
 
 	internal unsafe static sbyte* GetObjectPluginName(MQObjectPluginCore* p)
@@ -1538,12 +1464,12 @@ internal partial class Module1
 
 	internal unsafe static int ExecuteObjectPlugin(MQObjectPluginCore* p, int index, MQCDocument* doc)
 	{
-		return (!Module1.GetObjectPluginSlotValue((ObjectPluginRoot*)((IntPtr)p + 8)).Execute(index, (IDocument)new Document(doc))) ? 0 : 1;
+		return Module1.GetObjectPluginSlotValue((ObjectPluginRoot*)((IntPtr)p + 8)).Execute(index, new Document(doc)) ? 1 : 0;
 	}
 
 	internal unsafe static void SetStationPlugin(MQStationPluginCore* p, Plugin obj)
 	{
-		Module1.SetStationPluginSlot((StationPluginRoot*)((IntPtr)p - 4 + 8), (StationPlugin)(object)obj);
+		Module1.SetStationPluginSlot((StationPluginRoot*)((IntPtr)p - 4 + 8), (StationPlugin)obj);
 	}
 
 	internal unsafe static IPluginService GetStationPluginService(MQStationPluginCore* p)
@@ -1553,8 +1479,8 @@ internal partial class Module1
 
 	internal unsafe static void GetStationPluginIds(MQStationPluginCore* p, uint* Product, uint* ID)
 	{
-		*(int*)Product = (int)Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).Product;
-		*(int*)ID = (int)Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).ID;
+		*Product = Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).Product;
+		*ID = Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).ID;
 	}
 
 	internal unsafe static sbyte* GetStationPluginName(MQStationPluginCore* p)
@@ -1576,7 +1502,7 @@ internal partial class Module1
 
 	internal unsafe static int InitializeStationPlugin(MQStationPluginCore* p)
 	{
-		return (!Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).Initialize()) ? 0 : 1;
+		return Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).Initialize() ? 1 : 0;
 	}
 
 	internal unsafe static void ExitStationPlugin(MQStationPluginCore* p)
@@ -1593,19 +1519,18 @@ internal partial class Module1
 		int result;
 		if (flag != 0)
 		{
-			result = ((!Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnActivating((IDocument)new Document(document))) ? 0 : 1);
+			result = (Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnActivating(new Document(document)) ? 1 : 0);
 		}
 		else
 		{
-			int num = (!Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnDeactivating((IDocument)new Document(document))) ? 0 : 1;
-			result = num;
+			result = Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnDeactivating(new Document(document)) ? 1 : 0;
 		}
 		return result;
 	}
 
 	internal unsafe static int IsStationDocumentActivated(MQStationPluginCore* p, MQCDocument* document)
 	{
-		return (!Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).IsActivated((IDocument)new Document(document))) ? 0 : 1;
+		return Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).IsActivated(new Document(document)) ? 1 : 0;
 	}
 
 	/// <summary>
@@ -1638,7 +1563,7 @@ internal partial class Module1
 
 	internal unsafe static void OnStationDraw(MQStationPluginCore* p, MQCDocument* document, MQCScene* scene, int width, int height)
 	{
-		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnDraw((IDocument)new Document(document), (IScene)new Scene(scene), width, height);
+		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnDraw(new Document(document), new Scene(scene), width, height);
 	}
 
 	/// <summary>
@@ -1646,16 +1571,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void OnStationWindowStateChanged(MQStationPluginCore* p, MQCDocument* document, int flag)
 	{
-		byte activated;
-		if (flag != 0)
-		{
-			activated = 1;
-		}
-		else
-		{
-			activated = 0;
-		}
-		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnWindowStateChanged((IDocument)new Document(document), activated != 0);
+		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnWindowStateChanged(new Document(document), flag != 0);
 	}
 
 	/// <summary>
@@ -1665,8 +1581,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int OnStationReceiveUserMessage(MQStationPluginCore* p, MQCDocument* document, uint src_product, uint src_id, sbyte* description, void* message)
 	{
-		nint num = new IntPtr(message);
-		return Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnReceiveUserMessage((IDocument)new Document(document), src_product, src_id, new string(description), num);
+		return Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnReceiveUserMessage(new Document(document), src_product, src_id, new string(description), new IntPtr(message));
 	}
 
 	internal unsafe static void OnStationNewDocument(MQStationPluginCore* p, MQCDocument* document, sbyte* filename, MQStationPlugin.NEW_DOCUMENT_PARAM* param)
@@ -1675,7 +1590,7 @@ internal partial class Module1
 
 	internal unsafe static void OnStationCloseDocument(MQStationPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnCloseDocument((IDocument)new Document(document));
+		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnCloseDocument(new Document(document));
 	}
 
 	internal unsafe static void OnStationSaveDocument(MQStationPluginCore* p, MQCDocument* document, sbyte* filename, MQStationPlugin.SAVE_DOCUMENT_PARAM* param)
@@ -1684,47 +1599,47 @@ internal partial class Module1
 
 	internal unsafe static int OnStationUndo(MQStationPluginCore* p, MQCDocument* document, int undo_state)
 	{
-		return (!Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnUndo((IDocument)new Document(document), undo_state)) ? 0 : 1;
+		return Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnUndo(new Document(document), undo_state) ? 1 : 0;
 	}
 
 	internal unsafe static int OnStationRedo(MQStationPluginCore* p, MQCDocument* document, int redo_state)
 	{
-		return (!Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnRedo((IDocument)new Document(document), redo_state)) ? 0 : 1;
+		return Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnRedo(new Document(document), redo_state) ? 1 : 0;
 	}
 
 	internal unsafe static void OnStationUpdateUndo(MQStationPluginCore* p, MQCDocument* document, int undo_state, int undo_size)
 	{
-		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnUpdateUndo((IDocument)new Document(document), undo_state, undo_size);
+		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnUpdateUndo(new Document(document), undo_state, undo_size);
 	}
 
 	internal unsafe static void OnStationObjectModified(MQStationPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnObjectModified((IDocument)new Document(document));
+		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnObjectModified(new Document(document));
 	}
 
 	internal unsafe static void OnStationObjectSelected(MQStationPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnObjectSelected((IDocument)new Document(document));
+		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnObjectSelected(new Document(document));
 	}
 
 	internal unsafe static void OnStationUpdateObjects(MQStationPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnUpdateObjects((IDocument)new Document(document));
+		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnUpdateObjects(new Document(document));
 	}
 
 	internal unsafe static void OnStationMaterialModified(MQStationPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnMaterialModified((IDocument)new Document(document));
+		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnMaterialModified(new Document(document));
 	}
 
 	internal unsafe static void OnStationUpdateMaterials(MQStationPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnUpdateMaterials((IDocument)new Document(document));
+		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnUpdateMaterials(new Document(document));
 	}
 
 	internal unsafe static void OnStationSceneUpdated(MQStationPluginCore* p, MQCDocument* document, MQCScene* scene)
 	{
-		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnSceneUpdated((IDocument)new Document(document), (IScene)new Scene(scene));
+		Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnSceneUpdated(new Document(document), new Scene(scene));
 	}
 
 	/// <summary>
@@ -1733,13 +1648,12 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool CanStationCloseDocument(MQStationPluginCore* p, MQCDocument* document, void* option)
 	{
-		bool result = true;
-		return result;
+		return true;
 	}
 
 	internal unsafe static void SetCommandPlugin(MQCommandPluginCore* p, Plugin obj)
 	{
-		Module1.SetCommandPluginSlot((CommandPluginRoot*)((IntPtr)p - 4 + 8), (CommandPlugin)(object)obj);
+		Module1.SetCommandPluginSlot((CommandPluginRoot*)((IntPtr)p - 4 + 8), (CommandPlugin)obj);
 	}
 
 	internal unsafe static IPluginService GetCommandPluginService(MQCommandPluginCore* p)
@@ -1749,8 +1663,8 @@ internal partial class Module1
 
 	internal unsafe static void GetCommandPluginIds(MQCommandPluginCore* p, uint* Product, uint* ID)
 	{
-		*(int*)Product = (int)Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).Product;
-		*(int*)ID = (int)Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).ID;
+		*Product = Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).Product;
+		*ID = Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).ID;
 	}
 
 	internal unsafe static sbyte* GetCommandPluginName(MQCommandPluginCore* p)
@@ -1772,7 +1686,7 @@ internal partial class Module1
 
 	internal unsafe static int InitializeCommandPlugin(MQCommandPluginCore* p)
 	{
-		return (!Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).Initialize()) ? 0 : 1;
+		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).Initialize() ? 1 : 0;
 	}
 
 	internal unsafe static void ExitCommandPlugin(MQCommandPluginCore* p)
@@ -1785,19 +1699,18 @@ internal partial class Module1
 		int result;
 		if (flag != 0)
 		{
-			result = ((!Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnActivating((IDocument)new Document(document))) ? 0 : 1);
+			result = (Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnActivating(new Document(document)) ? 1 : 0);
 		}
 		else
 		{
-			int num = (!Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnDeactivating((IDocument)new Document(document))) ? 0 : 1;
-			result = num;
+			result = Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnDeactivating(new Document(document)) ? 1 : 0;
 		}
 		return result;
 	}
 
 	internal unsafe static int IsCommandDocumentActivated(MQCommandPluginCore* p, MQCDocument* document)
 	{
-		return (!Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).IsActivated((IDocument)new Document(document))) ? 0 : 1;
+		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).IsActivated(new Document(document)) ? 1 : 0;
 	}
 
 	/// <summary>
@@ -1826,27 +1739,17 @@ internal partial class Module1
 
 	internal unsafe static void OnCommandDraw(MQCommandPluginCore* p, MQCDocument* document, MQCScene* scene, int width, int height)
 	{
-		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnDraw((IDocument)new Document(document), (IScene)new Scene(scene), width, height);
+		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnDraw(new Document(document), new Scene(scene), width, height);
 	}
 
 	internal unsafe static void OnCommandWindowStateChanged(MQCommandPluginCore* p, MQCDocument* document, int flag)
 	{
-		byte activated;
-		if (flag != 0)
-		{
-			activated = 1;
-		}
-		else
-		{
-			activated = 0;
-		}
-		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnWindowStateChanged((IDocument)new Document(document), activated != 0);
+		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnWindowStateChanged(new Document(document), flag != 0);
 	}
 
 	internal unsafe static int OnCommandReceiveUserMessage(MQCommandPluginCore* p, MQCDocument* document, uint src_product, uint src_id, sbyte* description, void* message)
 	{
-		nint num = new IntPtr(message);
-		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnReceiveUserMessage((IDocument)new Document(document), src_product, src_id, new string(description), num);
+		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnReceiveUserMessage(new Document(document), src_product, src_id, new string(description), new IntPtr(message));
 	}
 
 	internal unsafe static void OnCommandNewDocument(MQCommandPluginCore* p, MQCDocument* document, sbyte* filename, MQStationPlugin.NEW_DOCUMENT_PARAM* param)
@@ -1855,7 +1758,7 @@ internal partial class Module1
 
 	internal unsafe static void OnCommandCloseDocument(MQCommandPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnCloseDocument((IDocument)new Document(document));
+		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnCloseDocument(new Document(document));
 	}
 
 	internal unsafe static void OnCommandSaveDocument(MQCommandPluginCore* p, MQCDocument* document, sbyte* filename, MQStationPlugin.SAVE_DOCUMENT_PARAM* param)
@@ -1864,54 +1767,53 @@ internal partial class Module1
 
 	internal unsafe static int OnCommandUndo(MQCommandPluginCore* p, MQCDocument* document, int undo_state)
 	{
-		return (!Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnUndo((IDocument)new Document(document), undo_state)) ? 0 : 1;
+		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnUndo(new Document(document), undo_state) ? 1 : 0;
 	}
 
 	internal unsafe static int OnCommandRedo(MQCommandPluginCore* p, MQCDocument* document, int redo_state)
 	{
-		return (!Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnRedo((IDocument)new Document(document), redo_state)) ? 0 : 1;
+		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnRedo(new Document(document), redo_state) ? 1 : 0;
 	}
 
 	internal unsafe static void OnCommandUpdateUndo(MQCommandPluginCore* p, MQCDocument* document, int undo_state, int undo_size)
 	{
-		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnUpdateUndo((IDocument)new Document(document), undo_state, undo_size);
+		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnUpdateUndo(new Document(document), undo_state, undo_size);
 	}
 
 	internal unsafe static void OnCommandObjectModified(MQCommandPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnObjectModified((IDocument)new Document(document));
+		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnObjectModified(new Document(document));
 	}
 
 	internal unsafe static void OnCommandObjectSelected(MQCommandPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnObjectSelected((IDocument)new Document(document));
+		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnObjectSelected(new Document(document));
 	}
 
 	internal unsafe static void OnCommandUpdateObjects(MQCommandPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnUpdateObjects((IDocument)new Document(document));
+		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnUpdateObjects(new Document(document));
 	}
 
 	internal unsafe static void OnCommandMaterialModified(MQCommandPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnMaterialModified((IDocument)new Document(document));
+		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnMaterialModified(new Document(document));
 	}
 
 	internal unsafe static void OnCommandUpdateMaterials(MQCommandPluginCore* p, MQCDocument* document)
 	{
-		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnUpdateMaterials((IDocument)new Document(document));
+		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnUpdateMaterials(new Document(document));
 	}
 
 	internal unsafe static void OnCommandSceneUpdated(MQCommandPluginCore* p, MQCDocument* document, MQCScene* scene)
 	{
-		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnSceneUpdated((IDocument)new Document(document), (IScene)new Scene(scene));
+		Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnSceneUpdated(new Document(document), new Scene(scene));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool CanCommandCloseDocument(MQCommandPluginCore* p, MQCDocument* document, void* option)
 	{
-		bool result = true;
-		return result;
+		return true;
 	}
 
 	/// <summary>
@@ -1931,7 +1833,7 @@ internal partial class Module1
 
 	internal unsafe static void SetImportPlugin(MQImportPluginCore* p, Plugin obj)
 	{
-		Module1.SetImportPluginSlot((ImportPluginRoot*)((IntPtr)p - 4 + 8), (ImportPlugin)(object)obj);
+		Module1.SetImportPluginSlot((ImportPluginRoot*)((IntPtr)p - 4 + 8), (ImportPlugin)obj);
 	}
 
 	internal unsafe static IPluginService GetImportPluginService(MQImportPluginCore* p)
@@ -1941,8 +1843,8 @@ internal partial class Module1
 
 	internal unsafe static void GetImportPluginIds(MQImportPluginCore* p, uint* Product, uint* ID)
 	{
-		*(int*)Product = (int)Module1.GetImportPluginSlotValue((ImportPluginRoot*)((IntPtr)p + 8)).Product;
-		*(int*)ID = (int)Module1.GetImportPluginSlotValue((ImportPluginRoot*)((IntPtr)p + 8)).ID;
+		*Product = Module1.GetImportPluginSlotValue((ImportPluginRoot*)((IntPtr)p + 8)).Product;
+		*ID = Module1.GetImportPluginSlotValue((ImportPluginRoot*)((IntPtr)p + 8)).ID;
 	}
 
 	internal unsafe static sbyte* GetImportPluginName(MQImportPluginCore* p)
@@ -1973,7 +1875,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int ExecuteImportPlugin(MQImportPluginCore* p, int index, sbyte* filename, MQCDocument* doc)
 	{
-		return Module1.GetImportPluginSlotValue((ImportPluginRoot*)((IntPtr)p + 8)).Execute(index, new string(filename), (IDocument)new Document(doc)) ? 1 : 0;
+		return Module1.GetImportPluginSlotValue((ImportPluginRoot*)((IntPtr)p + 8)).Execute(index, new string(filename), new Document(doc)) ? 1 : 0;
 	}
 
 	internal unsafe static void ReleaseImportPlugin(MQImportPlugin* p)
@@ -2017,19 +1919,16 @@ internal partial class Module1
 	/// </summary>
 	internal static Type FindPluginType(string[] fileNames, string pluginTypeName)
 	{
-		string[] array2 = fileNames;
-		foreach (string string2 in array2)
+		foreach (string fileName in fileNames)
 		{
 			try
 			{
-				Assembly assembly = Assembly.LoadFrom(string2);
-				Type[] array = assembly.GetTypes();
-				for (int num = 0; num < array.Length; num++)
+				Assembly assembly = Assembly.LoadFrom(fileName);
+				foreach (Type type in assembly.GetTypes())
 				{
-					Type type2 = array[num];
-					if (type2.IsClass && type2.IsPublic && !type2.IsAbstract && type2.GetInterface(pluginTypeName) != null)
+					if (type.IsClass && type.IsPublic && !type.IsAbstract && type.GetInterface(pluginTypeName) != null)
 					{
-						return type2;
+						return type;
 					}
 				}
 			}
@@ -2048,13 +1947,9 @@ internal partial class Module1
 	/// </summary>
 	internal static Type FindPluginTypeInFolder()
 	{
-		string text = null;
-		string text2 = null;
-		string[] array = null;
-		Type type = null;
-		text = typeof(IPlugin).FullName;
-		text2 = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-		string pathName = text2 + "\\dotnet";
+		string pluginTypeName = typeof(IPlugin).FullName;
+		string folder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+		string pathName = folder + "\\dotnet";
 		if (!Directory.Exists(pathName))
 		{
 			// The message names the folder that wasn't found.
@@ -2062,295 +1957,294 @@ internal partial class Module1
 		}
 		string location = Assembly.GetAssembly(typeof(DotNetPluginServer)).Location;
 		string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(location);
-		array = Directory.GetFiles(pathName, fileNameWithoutExtension + ".dll");
-		type = Module1.FindPluginType(array, text);
+		Type type = Module1.FindPluginType(Directory.GetFiles(pathName, fileNameWithoutExtension + ".dll"), pluginTypeName);
 		// The second pass includes the file already tried in the first.
-		return (!(type != null)) ? Module1.FindPluginType(Directory.GetFiles(pathName, "*.dll"), text) : type;
+		return type ?? Module1.FindPluginType(Directory.GetFiles(pathName, "*.dll"), pluginTypeName);
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static CreatePluginRoot* AllocateCreatePluginSlot(CreatePluginRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeCreatePluginSlot(CreatePluginRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static CreatePluginRoot* SetCreatePluginSlot(CreatePluginRoot* p, CreatePlugin value)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = value;
 		return p;
 	}
 
 	internal unsafe static CreatePlugin GetCreatePluginSlot(CreatePluginRoot* p)
 	{
-		return (CreatePlugin)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (CreatePlugin)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	internal unsafe static CreatePlugin GetCreatePluginSlotValue(CreatePluginRoot* p)
 	{
-		return (CreatePlugin)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (CreatePlugin)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static PluginServiceRoot* AllocatePluginServiceSlot(PluginServiceRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreePluginServiceSlot(PluginServiceRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static PluginServiceRoot* SetPluginServiceSlot(PluginServiceRoot* p, IPluginService value)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = value;
 		return p;
 	}
 
 	internal unsafe static IPluginService GetPluginServiceSlot(PluginServiceRoot* p)
 	{
-		return (IPluginService)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (IPluginService)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static SelectPluginRoot* AllocateSelectPluginSlot(SelectPluginRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeSelectPluginSlot(SelectPluginRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static SelectPluginRoot* SetSelectPluginSlot(SelectPluginRoot* p, SelectPlugin value)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = value;
 		return p;
 	}
 
 	internal unsafe static SelectPlugin GetSelectPluginSlot(SelectPluginRoot* p)
 	{
-		return (SelectPlugin)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (SelectPlugin)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	internal unsafe static SelectPlugin GetSelectPluginSlotValue(SelectPluginRoot* p)
 	{
-		return (SelectPlugin)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (SelectPlugin)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static ObjectPluginRoot* AllocateObjectPluginSlot(ObjectPluginRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeObjectPluginSlot(ObjectPluginRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static ObjectPluginRoot* SetObjectPluginSlot(ObjectPluginRoot* p, ObjectPlugin value)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = value;
 		return p;
 	}
 
 	internal unsafe static ObjectPlugin GetObjectPluginSlotValue(ObjectPluginRoot* p)
 	{
-		return (ObjectPlugin)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (ObjectPlugin)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static StationPluginRoot* AllocateStationPluginSlot(StationPluginRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeStationPluginSlot(StationPluginRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static StationPluginRoot* SetStationPluginSlot(StationPluginRoot* p, StationPlugin value)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = value;
 		return p;
 	}
 
 	internal unsafe static StationPlugin GetStationPluginSlotValue(StationPluginRoot* p)
 	{
-		return (StationPlugin)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (StationPlugin)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static StationServiceRoot* AllocateStationServiceSlot(StationServiceRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeStationServiceSlot(StationServiceRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static StationServiceRoot* SetStationServiceSlot(StationServiceRoot* p, IStationPluginService value)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = value;
 		return p;
 	}
 
 	internal unsafe static IStationPluginService GetStationServiceSlot(StationServiceRoot* p)
 	{
-		return (IStationPluginService)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (IStationPluginService)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static CommandPluginRoot* AllocateCommandPluginSlot(CommandPluginRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeCommandPluginSlot(CommandPluginRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static CommandPluginRoot* SetCommandPluginSlot(CommandPluginRoot* p, CommandPlugin value)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = value;
 		return p;
 	}
 
 	internal unsafe static CommandPlugin GetCommandPluginSlotValue(CommandPluginRoot* p)
 	{
-		return (CommandPlugin)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (CommandPlugin)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static CommandServiceRoot* AllocateCommandServiceSlot(CommandServiceRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeCommandServiceSlot(CommandServiceRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static CommandServiceRoot* SetCommandServiceSlot(CommandServiceRoot* p, ICommandPluginService value)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = value;
 		return p;
 	}
 
 	internal unsafe static ICommandPluginService GetCommandServiceSlot(CommandServiceRoot* p)
 	{
-		return (ICommandPluginService)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (ICommandPluginService)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static ImportPluginRoot* AllocateImportPluginSlot(ImportPluginRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeImportPluginSlot(ImportPluginRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static ImportPluginRoot* SetImportPluginSlot(ImportPluginRoot* p, ImportPlugin value)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = value;
 		return p;
 	}
 
 	internal unsafe static ImportPlugin GetImportPluginSlotValue(ImportPluginRoot* p)
 	{
-		return (ImportPlugin)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (ImportPlugin)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static CoreRoot* AllocateCoreSlot(CoreRoot* p)
 	{
-		*(int*)((IntPtr)p) = (int)(IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeCoreSlot(CoreRoot* p)
 	{
-		((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Free();
-		*(int*)((IntPtr)p) = 0;
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static CoreRoot* SetCoreSlot(CoreRoot* p, Core value)
 	{
-		GCHandle handle = (GCHandle)new IntPtr(*(int*)((IntPtr)p));
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
 		handle.Target = value;
 		return p;
 	}
 
 	internal unsafe static Core GetCoreSlot(CoreRoot* p)
 	{
-		return (Core)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (Core)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	internal unsafe static Core GetCoreSlotValue(CoreRoot* p)
 	{
-		return (Core)((GCHandle)new IntPtr(*(int*)((IntPtr)p))).Target;
+		return (Core)((GCHandle)new IntPtr(*(int*)p)).Target;
 	}
 
 	/// <summary>
@@ -2427,16 +2321,7 @@ internal partial class Module1
 	internal unsafe static int GetOptionInt(void* option, sbyte* name, int defval)
 	{
 		int* ptr = (int*)Module1.FindOptionValue(option, name);
-		int result;
-		if (ptr != null)
-		{
-			result = *ptr;
-		}
-		else
-		{
-			result = defval;
-		}
-		return result;
+		return ptr != null ? *ptr : defval;
 	}
 
 	internal unsafe static void DefaultStationWindowStateChanged(MQStationPlugin* p, MQCDocument* doc, int flag)
@@ -2510,8 +2395,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool CanCommandPluginClose(MQCommandPlugin* p, MQCDocument* doc, void* option)
 	{
-		bool result = true;
-		return result;
+		return true;
 	}
 
 	/// <summary>
@@ -2588,16 +2472,7 @@ internal partial class Module1
 	/// </summary>
 	internal static uint MQCheckVersion(uint exe_version)
 	{
-		uint result;
-		if (exe_version < 9360)
-		{
-			result = 0u;
-		}
-		else
-		{
-			result = 585u;
-		}
-		return result;
+		return exe_version < 9360 ? 0u : 585u;
 	}
 
 	/// <summary>
@@ -2607,42 +2482,21 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ReadSettingBool(MQSetting* p, sbyte* name, bool* value, [MarshalAs(UnmanagedType.U1)] bool default_value)
 	{
-		bool flag;
-		int num;
-		if (default_value)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		uint num2 = Module1.GetPrivateProfileIntA(Module1.StringGetCStr((NativeString*)((IntPtr)p + 32)), name, num, Module1.StringGetCStr((NativeString*)((IntPtr)p + 4)));
-		if (num2 != 0)
-		{
-			flag = true;
-		}
-		else
-		{
-			flag = false;
-		}
-		*value = (byte)(flag ? 1 : 0) != 0;
+		*value = Module1.GetPrivateProfileIntA(Module1.StringGetCStr((NativeString*)((IntPtr)p + 32)), name, default_value ? 1 : 0, Module1.StringGetCStr((NativeString*)((IntPtr)p + 4))) != 0;
 	}
 
 	internal unsafe static void ReadSettingInt(MQSetting* p, sbyte* name, int* value, int default_value)
 	{
-		int num = (int)Module1.GetPrivateProfileIntA(Module1.StringGetCStr((NativeString*)((IntPtr)p + 32)), name, default_value, Module1.StringGetCStr((NativeString*)((IntPtr)p + 4)));
-		*value = num;
+		*value = (int)Module1.GetPrivateProfileIntA(Module1.StringGetCStr((NativeString*)((IntPtr)p + 32)), name, default_value, Module1.StringGetCStr((NativeString*)((IntPtr)p + 4)));
 	}
 
 	/// <summary>
-	/// The default is cast to int and the result back to uint, so the bits pass through unchanged.
-	/// For example, 4294967295 goes in as -1 and comes back as 4294967295.
+	/// The default is cast to int, so the bits pass through unchanged. For example, 4294967295 goes
+	/// in as -1 and comes back as 4294967295.
 	/// </summary>
 	internal unsafe static void ReadSettingUInt(MQSetting* p, sbyte* name, uint* value, uint default_value)
 	{
-		int num = (int)Module1.GetPrivateProfileIntA(Module1.StringGetCStr((NativeString*)((IntPtr)p + 32)), name, (int)default_value, Module1.StringGetCStr((NativeString*)((IntPtr)p + 4)));
-		*value = (uint)num;
+		*value = Module1.GetPrivateProfileIntA(Module1.StringGetCStr((NativeString*)((IntPtr)p + 32)), name, (int)default_value, Module1.StringGetCStr((NativeString*)((IntPtr)p + 4)));
 	}
 
 	/// <summary>
