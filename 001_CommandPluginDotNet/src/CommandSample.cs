@@ -78,7 +78,7 @@ namespace CommandPluginDotNet
 			window.ClientSize = new System.Drawing.Size(256, 128);
 			window.Text = Name;
 			// The editor's main window becomes the parent, found from the handle the core exposes.
-			window.Parent = (Control)Form.FromHandle(Core.WindowHandle);
+			window.Parent = Form.FromHandle(Core.WindowHandle);
 			textBox = new TextBox();
 			textBox.Multiline = true;
 			textBox.Dock = DockStyle.Fill;

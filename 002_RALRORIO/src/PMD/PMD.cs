@@ -113,7 +113,7 @@ public class Import {
 		var buf = new byte[256];
 		int n = reader.Read(buf, 0, magic.Length);
 		// A stream shorter than the magic fails here instead of comparing stale buffer bytes.
-		if (n < 3) return false;
+		if (n < magic.Length) return false;
 
 		for (int i = 0; i < magic.Length; ++i) {
 			if (buf[i] != magic[i]) return false;

@@ -37,8 +37,7 @@ namespace RALRORIO.Metasequoia.Plugins
     {
       get
       {
-        PluginProxy* pluginProxy = this.proxy;
-        return pluginProxy;
+        return this.proxy;
       }
       set
       {
@@ -50,8 +49,7 @@ namespace RALRORIO.Metasequoia.Plugins
     {
       get
       {
-        MQPluginProxy* mqPluginProxy = this.mqproxy;
-        return mqPluginProxy;
+        return this.mqproxy;
       }
       set
       {
@@ -64,8 +62,7 @@ namespace RALRORIO.Metasequoia.Plugins
       // Settings receives the result of the Module1 call on the proxy viewed as an MQBasePlugin,
       // plus the raw proxy pointer. So Proxy must be set to a live PluginProxy before this is
       // called; the pointer is not checked for null.
-      var settings = (ISettings) new Settings(Module1.BasePluginBeginSetting((MQBasePlugin*) this.proxy), this.proxy);
-      return settings;
+      return new Settings(Module1.BasePluginBeginSetting((MQBasePlugin*) this.proxy), this.proxy);
     }
   }
 }

@@ -85,11 +85,11 @@ namespace RALRORIO.Metasequoia.Plugins
 		}
 
 		/// <summary>
-		/// Only explicit disposal (p is true) releases native state; the false path does nothing.
+		/// Only explicit disposal (disposing is true) releases native state; the false path does nothing.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool p)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (p)
+			if (disposing)
 				doFinalize();
 		}
 		public void Dispose()
@@ -278,9 +278,9 @@ namespace RALRORIO.Metasequoia.Plugins
 			return result;
 		}
 
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool p)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (p)
+			if (disposing)
 				doFinalize();
 		}
 		public void Dispose()
@@ -382,9 +382,9 @@ namespace RALRORIO.Metasequoia.Plugins
 			}
 		}
 
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool p)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (p)
+			if (disposing)
 				doFinalize();
 		}
 		public void Dispose()
