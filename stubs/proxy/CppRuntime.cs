@@ -1,5 +1,5 @@
 // Stand-in: the C++ runtime's types that the proxy's module code names. Only pointed at or held;
-// no job runs through them.
+// no plug-in call runs through them.
 public struct _EXCEPTION_POINTERS { }
 public struct HINSTANCE__ { }
 public struct _aexit_rtn_t { }
