@@ -423,17 +423,17 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int OnCommandLeftButtonDown(MQCommandPluginCore* p, MQCDocument* doc, MQCScene* scene, MQCommandPlugin.MOUSE_BUTTON_STATE* state)
 	{
-		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnMouseLeftButtonDown((IDocument)new Document(doc), (IScene)new Scene(scene), ToMouseState(state)) ? 1 : 0;
+		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnMouseLeftButtonDown(new Document(doc), new Scene(scene), ToMouseState(state)) ? 1 : 0;
 	}
 
 	internal unsafe static int OnCommandLeftButtonUp(MQCommandPluginCore* p, MQCDocument* doc, MQCScene* scene, MQCommandPlugin.MOUSE_BUTTON_STATE* state)
 	{
-		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnMouseLeftButtonUp((IDocument)new Document(doc), (IScene)new Scene(scene), ToMouseState(state)) ? 1 : 0;
+		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnMouseLeftButtonUp(new Document(doc), new Scene(scene), ToMouseState(state)) ? 1 : 0;
 	}
 
 	internal unsafe static int OnCommandMouseMove(MQCommandPluginCore* p, MQCDocument* doc, MQCScene* scene, MQCommandPlugin.MOUSE_BUTTON_STATE* state)
 	{
-		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnMouseMove((IDocument)new Document(doc), (IScene)new Scene(scene), ToMouseState(state)) ? 1 : 0;
+		return Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnMouseMove(new Document(doc), new Scene(scene), ToMouseState(state)) ? 1 : 0;
 	}
 
 	private unsafe static MouseState ToMouseState(MQCommandPlugin.MOUSE_BUTTON_STATE* state)
