@@ -1519,7 +1519,7 @@ internal partial class Module1
 		int result;
 		if (flag != 0)
 		{
-			result = (Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnActivating(new Document(document)) ? 1 : 0);
+			result = Module1.GetStationPluginSlotValue((StationPluginRoot*)((IntPtr)p + 8)).OnActivating(new Document(document)) ? 1 : 0;
 		}
 		else
 		{
@@ -1699,7 +1699,7 @@ internal partial class Module1
 		int result;
 		if (flag != 0)
 		{
-			result = (Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnActivating(new Document(document)) ? 1 : 0);
+			result = Module1.GetCommandPluginSlotValue((CommandPluginRoot*)((IntPtr)p + 8)).OnActivating(new Document(document)) ? 1 : 0;
 		}
 		else
 		{
